@@ -13,6 +13,8 @@ namespace System.DirectoryServices
     {
         private readonly string m_SchemaClassName;
         private bool m_IsNew;
+        // The object's file, once it has been found or written
+        private string m_File;
 
         /// <param name="path">LDAP://&lt;DN&gt;</param>
         public DirectoryEntry(string path) : this(path.StartsWith("LDAP://", StringComparison.OrdinalIgnoreCase) ? path.Substring("LDAP://".Length) : path, null, false) { }
@@ -32,6 +34,8 @@ namespace System.DirectoryServices
         /// </summary>
         public string Name => DN.Split(',')[0];
 
+        private string ParentDN => DN.Substring(Name.Length + 1);
+
         public DirectoryEntries Children { get; }
 
         public PropertyCollection Properties { get; } = new PropertyCollection();
@@ -42,26 +46,29 @@ namespace System.DirectoryServices
         /// </summary>
         public void CommitChanges()
         {
-            string folder = DirectoryStore.ContainerFolder(DN.Substring(Name.Length + 1));
-            string file = DirectoryStore.FindObject(folder, Name);
             if (m_IsNew)
             {
-                if (file != null)
+                string folder = DirectoryStore.ContainerFolder(ParentDN);
+                if (DirectoryStore.FindObject(folder, Name) != null)
                 {
                     throw new COMException("The object already exists.");
                 }
-                file = Path.Combine(folder, Name);
                 if (m_SchemaClassName == "user" && Properties["userAccountControl"].Value == null)
                 {
                     Properties["userAccountControl"].Value = 0x222;
                 }
+                m_File = Path.Combine(folder, Name);
                 m_IsNew = false;
             }
-            else if (file == null)
+            else
             {
-                throw new COMException(DirectoryStore.NoSuchObject);
+                m_File ??= DirectoryStore.FindObject(DirectoryStore.ContainerFolder(ParentDN), Name);
+                if (!File.Exists(m_File))
+                {
+                    throw new COMException(DirectoryStore.NoSuchObject);
+                }
             }
-            File.WriteAllLines(file, new[] { "dn: " + DN, "objectClass: " + m_SchemaClassName }.Concat(Properties.Lines()));
+            File.WriteAllLines(m_File, new[] { "dn: " + DN, "objectClass: " + m_SchemaClassName }.Concat(Properties.Lines()));
         }
 
         /// <summary>
