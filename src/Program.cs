@@ -2,14 +2,15 @@ using System;
 using System.DirectoryServices;
 using System.Linq;
 using System.DirectoryServices.ActiveDirectory;
+using System.Security.Cryptography;
 namespace Usgen
 {
     class Program
     {
         /// <summary>
         /// Runs before Main, so a domain that cannot be found leaves IsDomain false and m_CNDomain
-        /// null. If formatting the name fails, only a message is printed, and later path building
-        /// would then dereference a null CNDomain.
+        /// null. If formatting the name fails, a message is printed and IsDomain is set to false,
+        /// so no later path building dereferences a null CNDomain.
         /// </summary>
         static Program()
         {
@@ -23,6 +24,7 @@ namespace Usgen
                 catch (Exception e)
                 {
                     Console.WriteLine("An error has occurred: {0}", e.Message);
+                    IsDomain = false;
                 }
             }
         }
@@ -214,31 +216,34 @@ namespace Usgen
             {
                 throw new Exception(string.Format("Error has occurred during initialize DirectoryEntry. Details: '{0}'", e.Message));
             }
-            // i is int while count is uint, so the comparison is done in long. A count of 0
-            // registers nothing and reports a total of 0.
-            for (int i = 1; i <= count; i++)
+            using (adEntry)
             {
-                // Names are the template plus a 1-based suffix, for example TestUser1 to
-                // TestUser50. Suffixes are not zero-padded.
-                string cnTmpName = cnName + i.ToString();
-                try
+                // i is int while count is uint, so the comparison is done in long. A count of 0
+                // registers nothing and reports a total of 0.
+                for (int i = 1; i <= count; i++)
                 {
-                    RegisterObjectAD(cnTmpName, enMode, adEntry);
-                    total++;
-                }
-                catch (Exception e)
-                {
-                    // The first failure aborts the whole run. Objects already created stay in the
-                    // directory and the total line is never printed.
-                    throw new Exception(string.Format("Adding object with the name '{0}' failed with exception '{1}'", cnTmpName, e.Message));
-                }
-                finally
-                {
-                    // Runs even when registration throws, so the progress line can report an i
-                    // whose object failed. The i > 0 test is always true for this loop.
-                    if (i % 100 == 0 && i > 0)
+                    // Names are the template plus a 1-based suffix, for example TestUser1 to
+                    // TestUser50. Suffixes are not zero-padded.
+                    string cnTmpName = cnName + i.ToString();
+                    try
                     {
-                        Console.WriteLine("\tProcessed {0} {1}..", i, est);
+                        RegisterObjectAD(cnTmpName, enMode, adEntry);
+                        total++;
+                    }
+                    catch (Exception e)
+                    {
+                        // The first failure aborts the whole run. Objects already created stay in the
+                        // directory and the total line is never printed.
+                        throw new Exception(string.Format("Adding object with the name '{0}' failed with exception '{1}'", cnTmpName, e.Message));
+                    }
+                    finally
+                    {
+                        // Runs even when registration throws, so the progress line can report an i
+                        // whose object failed. The i > 0 test is always true for this loop.
+                        if (i % 100 == 0 && i > 0)
+                        {
+                            Console.WriteLine("\tProcessed {0} {1}..", i, est);
+                        }
                     }
                 }
             }
@@ -347,9 +352,11 @@ namespace Usgen
                 child.CommitChanges();
                 if (enMode == ETargetObjectType.Users)
                 {
-                    // Sets an empty password. The directory's password policy may reject this,
-                    // which would abort the whole Add run.
-                    child.Invoke("SetPassword", new object[] { string.Empty });
+                    // Sets a random password that no one is told, so the enabled account has no
+                    // empty password to log on with. The fixed prefix gives it the upper and lower
+                    // case letter, digit and symbol of a complexity policy. The directory's password
+                    // policy may still reject it, which would abort the whole Add run.
+                    child.Invoke("SetPassword", new object[] { "Aa1!" + Convert.ToBase64String(RandomNumberGenerator.GetBytes(24)) });
                     // Now enable the user account
                     Int32 userAccountFlags = (int)child.Properties["userAccountControl"].Value;
                     // The value is read back after the commit so that only the disabled bit
@@ -369,17 +376,18 @@ namespace Usgen
             }
             // Uses the same container rules as Add, so with no OU only the default Users or
             // Computers container is searched, not the whole domain.
-            DirectoryEntry parent = ADEntry(OU, enMode);
+            using DirectoryEntry parent = ADEntry(OU, enMode);
             uint count = 0;
             try
             {
                 int i = 0;
-                // A case-insensitive substring match on the entry's Name, which includes the "CN="
-                // prefix. A mask such as "CN" therefore matches every child. Entries are removed
-                // while the Children collection is being enumerated.
-                foreach (DirectoryEntry entry in parent.Children.Cast<DirectoryEntry>().Where(entry => entry.Name.ToUpper().Trim().Contains(CNName.ToUpper().Trim())))
+                // A case-insensitive substring match on the entry's Name without its "CN=" prefix.
+                // The matches are listed before the first is removed, so the Children collection
+                // is not changed while it is being enumerated.
+                foreach (DirectoryEntry entry in parent.Children.Cast<DirectoryEntry>().Where(entry => entry.Name.Substring(entry.Name.IndexOf('=') + 1).ToUpper().Trim().Contains(CNName.ToUpper().Trim())).ToList())
                 {
                     parent.Children.Remove(entry);
+                    entry.Dispose();
                     count++; i++;
                     // The i > 0 test is always true after the increment, and i always equals
                     // count.

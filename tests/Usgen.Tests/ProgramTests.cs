@@ -60,7 +60,7 @@ namespace Usgen.Tests
             Assert.Contains("samAccountName: Alice2", lines);
             Assert.Contains("mail: Alice2@corp.example.com", lines);
             Assert.Contains("userAccountControl: 544", lines);
-            Assert.Contains("unicodePwd: ", lines);
+            Assert.Contains(lines, line => line.StartsWith("unicodePwd: ") && line.Length > "unicodePwd: ".Length);
         }
 
         [Fact]
@@ -79,6 +79,7 @@ namespace Usgen.Tests
             Run(Domain, "-a", "-u", "3", "Alice");
             Run(Domain, "-a", "-u", "1", "Bob");
             Assert.Contains("There are 3 AD objects unregistered", Run(Domain, "-r", "-u", "ali"));
+            Assert.Contains("There are 0 AD objects unregistered", Run(Domain, "-r", "-u", "n"));
             Assert.Equal(new[] { "CN=Bob1" }, Array.ConvertAll(Directory.GetFiles(Users), Path.GetFileName));
         }
 
