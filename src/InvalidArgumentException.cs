@@ -10,6 +10,6 @@ namespace Usgen
         /// <summary>
         /// The parameter holds the message text passed to Exception.
         /// </summary>
-        public InvalidArgumentException(string Exception) : base(Exception) { }
+        public InvalidArgumentException(string message) : base(message) { }
     }
 }

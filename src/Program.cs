@@ -38,8 +38,8 @@ namespace Usgen
             // gives "DC=corp,DC=example,DC=com,".
             string[] domainParts = Domain.GetCurrentDomain().Name.Split('.');
             string result = domainParts.Aggregate(string.Empty,
-                (Current, s) =>
-                    Current +
+                (current, s) =>
+                    current +
                     $"DC={s},");
             // Drops the trailing comma left by the Aggregate. A name with no dots still yields one
             // "DC=x," entry, so the string is never empty here.
@@ -180,7 +180,7 @@ namespace Usgen
         {
             string cnName = "Test" + (enMode == ETargetObjectType.Users ? "User" : "Computer");
             string OU = string.Empty;
-            string est = enMode == ETargetObjectType.Users ? "users" : "workstations";
+            string objectTypeName = enMode == ETargetObjectType.Users ? "users" : "workstations";
             // The 50 is always overwritten, because case 0 throws and every other case either
             // parses a count or returns.
             uint count = 50;
@@ -205,7 +205,7 @@ namespace Usgen
                     Usage();
                     return;
             }
-            Console.WriteLine("We are going to register {0} {1} with name template like '{2}', OU:{3}", count, est, cnName, string.IsNullOrEmpty(OU) ? "Not specified" : OU);
+            Console.WriteLine("We are going to register {0} {1} with name template like '{2}', OU:{3}", count, objectTypeName, cnName, string.IsNullOrEmpty(OU) ? "Not specified" : OU);
             uint total = 0;
             DirectoryEntry adEntry;
             try
@@ -242,7 +242,7 @@ namespace Usgen
                         // whose object failed. The i > 0 test is always true for this loop.
                         if (i % 100 == 0 && i > 0)
                         {
-                            Console.WriteLine("\tProcessed {0} {1}..", i, est);
+                            Console.WriteLine("\tProcessed {0} {1}..", i, objectTypeName);
                         }
                     }
                 }
@@ -367,9 +367,9 @@ namespace Usgen
                 }
             }
         }
-        private static void UnRegisterObjectAD(string CNName, ETargetObjectType enMode, string OU)
+        private static void UnRegisterObjectAD(string mask, ETargetObjectType enMode, string OU)
         {
-            if (string.IsNullOrEmpty(CNName))
+            if (string.IsNullOrEmpty(mask))
             {
                 throw new Exception("Invalid object name");
 
@@ -384,7 +384,7 @@ namespace Usgen
                 // A case-insensitive substring match on the entry's Name without its "CN=" prefix.
                 // The matches are listed before the first is removed, so the Children collection
                 // is not changed while it is being enumerated.
-                foreach (DirectoryEntry entry in parent.Children.Cast<DirectoryEntry>().Where(entry => entry.Name.Substring(entry.Name.IndexOf('=') + 1).ToUpper().Trim().Contains(CNName.ToUpper().Trim())).ToList())
+                foreach (DirectoryEntry entry in parent.Children.Cast<DirectoryEntry>().Where(entry => entry.Name.Substring(entry.Name.IndexOf('=') + 1).ToUpper().Trim().Contains(mask.ToUpper().Trim())).ToList())
                 {
                     parent.Children.Remove(entry);
                     entry.Dispose();
@@ -400,7 +400,7 @@ namespace Usgen
             }
             catch (Exception e)
             {
-                throw new Exception(string.Format("Unregistering AD object with '{0}' failed with exception. Description: {1}", CNName, e.Message));
+                throw new Exception(string.Format("Unregistering AD object with '{0}' failed with exception. Description: {1}", mask, e.Message));
             }
             finally
             {
@@ -415,12 +415,12 @@ namespace Usgen
         /// </summary>
         static void Usage()
         {
-            string ProgramName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe";
+            string programName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe";
             Console.ForegroundColor = ConsoleColor.DarkMagenta;
             Console.WriteLine("This program can add and remove users and workstations in the current domain.");
             Console.ResetColor();
-            Console.WriteLine("Add objects: {0} -a -u|-w <count> [<name>] [<OU>]", ProgramName);
-            Console.WriteLine("Remove objects: {0} -r -u|-w <name> [<OU>]", ProgramName);
+            Console.WriteLine("Add objects: {0} -a -u|-w <count> [<name>] [<OU>]", programName);
+            Console.WriteLine("Remove objects: {0} -r -u|-w <name> [<OU>]", programName);
             Console.WriteLine("\tArguments:");
             Console.WriteLine("\t-a\tAdd objects");
             Console.WriteLine("\t-r\tRemove objects");
@@ -430,11 +430,11 @@ namespace Usgen
             Console.WriteLine("\t<count>\tObjects count");
             Console.WriteLine("\t<OU>\tOrganization unit name");
             Console.WriteLine("Examples:\n");
-            Console.WriteLine("Add 50 users with default names like \"TestUserX\" run: {0} -a -u 50", ProgramName);
-            Console.WriteLine("Add 15 workstations with prefix name 'TestComp': {0} -a -w 15 \"TestComp\"", ProgramName);
-            Console.WriteLine("Add 100 workstations with name like 'TestStation' in OU \"HR\": {0} -a -w 100 \"TestStation\" \"HR\"", ProgramName);
-            Console.WriteLine("Remove all workstations with the name like 'TestSt': {0} -r -w \"TestSt\"", ProgramName);
-            Console.WriteLine("Remove all workstations with the name like 'TestSt' from OU \"HR\": {0} -r -w \"TestSt\" \"HR\"", ProgramName);
+            Console.WriteLine("Add 50 users with default names like \"TestUserX\" run: {0} -a -u 50", programName);
+            Console.WriteLine("Add 15 workstations with prefix name 'TestComp': {0} -a -w 15 \"TestComp\"", programName);
+            Console.WriteLine("Add 100 workstations with name like 'TestStation' in OU \"HR\": {0} -a -w 100 \"TestStation\" \"HR\"", programName);
+            Console.WriteLine("Remove all workstations with the name like 'TestSt': {0} -r -w \"TestSt\"", programName);
+            Console.WriteLine("Remove all workstations with the name like 'TestSt' from OU \"HR\": {0} -r -w \"TestSt\" \"HR\"", programName);
         }
     }
 }
