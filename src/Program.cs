@@ -239,8 +239,8 @@ namespace Usgen
                     finally
                     {
                         // Runs even when registration throws, so the progress line can report an i
-                        // whose object failed. The i > 0 test is always true for this loop.
-                        if (i % 100 == 0 && i > 0)
+                        // whose object failed.
+                        if (i % 100 == 0)
                         {
                             Console.WriteLine("\tProcessed {0} {1}..", i, objectTypeName);
                         }
@@ -248,7 +248,7 @@ namespace Usgen
                 }
             }
             Console.ForegroundColor = ConsoleColor.DarkGreen;
-            Console.WriteLine("There are {0} {1} registered", total, enMode == ETargetObjectType.Users ? "users" : "workstations");
+            Console.WriteLine("There are {0} {1} registered", total, objectTypeName);
             Console.ResetColor();
         }
 
@@ -318,8 +318,7 @@ namespace Usgen
                 //LDAP://OU=HR,dc=domain,dc=com
                 sPath = $"LDAP://OU={OU},{CNDomain.ToLower()}";
             }
-            DirectoryEntry adEntry = new DirectoryEntry(sPath);
-            return adEntry;
+            return new DirectoryEntry(sPath);
         }
         private static void RegisterObjectAD(string cnName, ETargetObjectType enMode, DirectoryEntry parent)
         {
@@ -327,10 +326,9 @@ namespace Usgen
             {
                 throw new Exception("Invalid object name");
             }
-            DirectoryEntry child;
             // The object is created in memory and written only on CommitChanges. Disposing it
             // releases the COM wrapper either way.
-            using (child = parent.Children.Add("CN=" + cnName, enMode == ETargetObjectType.Users ? "user" : "computer"))
+            using (DirectoryEntry child = parent.Children.Add("CN=" + cnName, enMode == ETargetObjectType.Users ? "user" : "computer"))
             {
                 if (enMode == ETargetObjectType.Users)
                 {
@@ -380,7 +378,6 @@ namespace Usgen
             uint count = 0;
             try
             {
-                int i = 0;
                 // A case-insensitive substring match on the entry's Name without its "CN=" prefix.
                 // The matches are listed before the first is removed, so the Children collection
                 // is not changed while it is being enumerated.
@@ -388,12 +385,10 @@ namespace Usgen
                 {
                     parent.Children.Remove(entry);
                     entry.Dispose();
-                    count++; i++;
-                    // The i > 0 test is always true after the increment, and i always equals
-                    // count.
-                    if (i % 100 == 0 && i > 0)
+                    count++;
+                    if (count % 100 == 0)
                     {
-                        Console.WriteLine("\tProcessed {0} objects..", i);
+                        Console.WriteLine("\tProcessed {0} objects..", count);
                     }
 
                 }
